@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace FantomLib
+{
+
+    [System.Serializable]
+    public enum SensorDelay
+    {
+        /// <summary>
+        /// The values run from fastest (0) to slowest (3) sensor update rate.
+        /// </summary>
+        Fastest = 0,
+        Game = 1,
+        UI = 2,
+        Normal = 3
+    }
+}
