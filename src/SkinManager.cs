@@ -384,6 +384,8 @@ public class SkinManager : MonoBehaviour
 			flipCount = PlayerPrefs.GetInt("flipCount");
 		if(PlayerPrefs.HasKey("weaponsCount"))
 			weaponsCount = PlayerPrefs.GetInt("weaponsCount");
+		if(PlayerPrefs.HasKey("days"))
+			playedDaysCount = PlayerPrefs.GetInt("days");
 		
 		CheckDate();
 	}

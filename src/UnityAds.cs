@@ -57,6 +57,7 @@ public class UnityAds : MonoBehaviour{
         yield return null;
 
         Advertisement.Show(zone,options);
+        StartCoroutine(WaitForAd());
        
     }
    
