@@ -554,13 +554,20 @@ namespace UnityEngine
                 Awaken(child.gameObject);
         }
 
-        static bool Send(Component c, string message, params object[] args)
+        static void Send(Component c, string message, params object[] args)
         {
             c.messages ??= new Dictionary<string, MethodInfo>();
             if (!c.messages.TryGetValue(message, out MethodInfo m))
                 c.messages[message] = m = c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            m?.Invoke(c, args);
-            return m != null;
+            try
+            {
+                m?.Invoke(c, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As in Unity, a script's exception is logged and the frame goes on.
+                Debug.Log(e.InnerException);
+            }
         }
 
         static bool Runs(MonoBehaviour b) => b && b.awoken && b.enabled && b.gameObject.activeInHierarchy;
