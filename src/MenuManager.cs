@@ -367,6 +367,7 @@ public class MenuManager : MonoBehaviour {
     /// Writes the same 1/0 key that Load reads, so the choice survives restarts.
     /// </summary>
     void SetSound (bool sound) {
+        this.sound = sound;
         if (!sound) {
 
             AudioListener.volume = 0;
