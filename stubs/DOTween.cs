@@ -13,7 +13,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T value);
 
-    public enum Ease { Unset, Linear, InQuint, OutQuint, OutCubic, OutQuad }
+    public enum Ease { Linear, InQuint, OutQuint, OutCubic, OutQuad }
     public enum RotateMode { Fast, FastBeyond360 }
 
     public class Tween

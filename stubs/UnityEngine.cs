@@ -106,10 +106,10 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject go;
-        internal bool awoken, started, removed;
+        internal bool awoken, started;
         internal Dictionary<string, MethodInfo> messages;
 
-        internal override bool Dead => destroyed || removed || go.destroyed;
+        internal override bool Dead => destroyed || go.destroyed;
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
@@ -223,7 +223,7 @@ namespace UnityEngine
     }
 
     public enum KeyCode { Escape }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved }
 
     public struct Touch
     {
@@ -294,7 +294,7 @@ namespace UnityEngine
         public static void OpenURL(string url) => Debug.Log("Open URL: " + url);
     }
 
-    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+    public enum AndroidActivityIndicatorStyle { Large, Small }
 
     public static class Handheld
     {
@@ -304,7 +304,7 @@ namespace UnityEngine
         public static void StopActivityIndicator() => Debug.Log("Activity indicator: off");
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4 }
+    public enum ScreenOrientation { Portrait, LandscapeLeft }
 
     public static class Screen
     {
@@ -322,7 +322,7 @@ namespace UnityEngine
         public static float volume = 1;
     }
 
-    public enum SystemLanguage { English, Russian, Unknown }
+    public enum SystemLanguage { English }
 
     public class Sprite : Object
     {
