@@ -387,17 +387,13 @@ namespace UnityEngine
         public static readonly Dictionary<string, int> heard = new Dictionary<string, int>();
         public AudioClip clip;
         public float volume = 1;
-        public bool isPlaying;
 
         public void Play()
         {
-            isPlaying = true;
             string sound = gameObject.name.Replace("(Clone)", "");
             if (AudioListener.volume > 0 && volume > 0)
                 heard[sound] = heard.GetValueOrDefault(sound) + 1;
         }
-
-        public void Stop() => isPlaying = false;
     }
 
     public class Collider : Component
