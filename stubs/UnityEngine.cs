@@ -577,7 +577,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: trigger contacts, Start for new scripts, Update, coroutines, then what was
+        /// One frame: Start for new scripts, trigger contacts, Update, coroutines, then what was
         /// destroyed goes.
         /// </summary>
         public static void Frame()
@@ -585,7 +585,6 @@ namespace UnityEngine
             frame++;
             Time.time += Time.deltaTime;
             Time.realtimeSinceStartup += FrameTime;
-            Triggers();
             List<MonoBehaviour> scripts = objects.Where(g => !g.asset && !g.destroyed).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
             foreach (MonoBehaviour b in scripts)
                 if (Runs(b) && !b.started)
@@ -593,6 +592,7 @@ namespace UnityEngine
                     b.started = true;
                     Send(b, "Start");
                 }
+            Triggers();
             foreach (MonoBehaviour b in scripts)
                 if (Runs(b) && b.started)
                     Send(b, "Update");

@@ -86,6 +86,19 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void AnObstacleABulletMeetsOnItsFirstFrameLosesALifeAndPaysACoin()
+    {
+        Start();
+        LevelManager.instance.currentObstacleLives = new Vector2(2, 6);
+        ObstacleType car = Object.Instantiate(Prefab("obstacleCarPrefabs")).GetComponent<ObstacleType>();
+        Object.Instantiate(PlayerController.instance.bulletPrefab).transform.position = car.collider.transform.position;
+        Engine.Frame();
+
+        Assert.Equal(1, GameManager.instance.coins);
+        Assert.Equal(Field<int>(car, "startLives") - 1, car.lives);
+    }
+
+    [Fact]
     public void ASecondChanceComesFromHalfwayAndOnlyOnce()
     {
         Start(1, "currentLevel=2");
