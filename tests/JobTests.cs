@@ -155,6 +155,9 @@ public class JobTests : GameTest
         Assert.Equal(2, PowerManager.instance.currentGunCount);
         Assert.Equal(1, SkinManager.instance.weaponsCount);
         Assert.Contains("[OnSpecsButton, locked]", screen);
+
+        Run("tap PlayGame");
+        WaitUntil(() => GameManager.instance.coins > 10, 20);
     }
 
     [Fact]
