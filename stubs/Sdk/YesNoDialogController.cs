@@ -1,5 +1,5 @@
-// Stand-in for FantomLib's native yes/no dialog: Show opens it; a player's Yes or No closes it and
-// fires the event that the scene wires to it.
+// Stand-in for FantomLib's native yes/no dialog: Show opens it; a player's Yes or No closes it, and
+// Yes fires the event that the scene wires to it.
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -9,7 +9,6 @@ namespace FantomLib
     {
         public string message;
         public UnityEvent onYes = new UnityEvent();
-        public UnityEvent onNo = new UnityEvent();
         public bool isOpen;
 
         public void Show()
@@ -27,7 +26,6 @@ namespace FantomLib
         public void No()
         {
             isOpen = false;
-            onNo.Invoke();
         }
     }
 }
