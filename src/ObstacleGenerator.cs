@@ -70,6 +70,15 @@ public class ObstacleGenerator : MonoBehaviour
 		allObstacles = new List<GameObject>();
 	}
 
+	// The events outlive the scene, so a destroyed generator lets go of them and of its chain.
+	void OnDestroy()
+	{
+		EventManager.OnPlay -= OnPlay;
+		EventManager.OnGameOver -= OnGameOver;
+		EventManager.OnFinish -= OnGameOver;
+		createObsSeq.Kill();
+	}
+
 	void Update()
 	{
 	}
@@ -322,8 +331,10 @@ public class ObstacleGenerator : MonoBehaviour
         {
             GameObject drone = Instantiate(obstacleDronePrefab[UnityEngine.Random.Range(0, obstacleDronePrefab.Count)]);
 		
-			// Unlike the other spawners, this reads lastRoad without a null check.
-			drone.transform.position = RoadController.instance.lastRoad.transform.position;
+			if (RoadController.instance.lastRoad != null)
+			{
+				drone.transform.position = RoadController.instance.lastRoad.transform.position;
+			}
 			allObstacles.Add(drone);
 		
 			ObstacleType droneType = drone.GetComponent<ObstacleType>();

@@ -77,6 +77,7 @@ public class ObstacleType : MonoBehaviour
     public int coinFromShoot;
     private MaterialPropertyBlock materialPropBlock;
     private bool nearMiss;
+    private Color? startColor;
     public Sequence rotateObj;
 
     private void Start()
@@ -156,8 +157,8 @@ public class ObstacleType : MonoBehaviour
 
             nearMiss = true;
                         
-            // Both angles are mapped from 0..360 to -180..180 so that, for example, 350 and 10 are
-            // compared as -10 and 10, a gap of 20.
+            // Both angles are mapped from 0..360 to -180..180, and their gap is taken the short way
+            // round, so that 350 and 10, or 175 and 185, are 20 and 10 apart.
             float playerAngle = PlayerController.instance.transform.eulerAngles.z;
             if(PlayerController.instance.transform.eulerAngles.z > 180)
             {
@@ -173,7 +174,7 @@ public class ObstacleType : MonoBehaviour
             // Gap between the facing edges of player and obstacle in degrees. Widths 40 and 60 at
             // a 70 degree spread give 70 - 20 - 30 = 20. It goes negative when they overlap, so
             // overlaps count as near misses too.
-            float checkAngel = Mathf.Abs(playerAngle - obstacleAngle) - PlayerController.instance.playerObjAngel / 2 - obstacleAngel / 2;
+            float checkAngel = Mathf.Abs(Mathf.DeltaAngle(playerAngle, obstacleAngle)) - PlayerController.instance.playerObjAngel / 2 - obstacleAngel / 2;
             if (checkAngel < PerfectMode.instance.nearMissCoefficient)
             {
                 SFXManager.instance.avoiding_car_enemies.Play();
@@ -201,8 +202,9 @@ public class ObstacleType : MonoBehaviour
             return;
         }
 
-        // The original colour is captured before the flash so the second tween can restore it.
-        Color currentColor = objMeshRenderer.material.color;
+        // The colour from before the first flash is kept and restored after each one, so a hit
+        // during an earlier flash does not leave the obstacle white.
+        Color currentColor = startColor ??= objMeshRenderer.material.color;
         objMeshRenderer.material.DOColor(Color.white, 0.05f).OnComplete(() =>
         {
             objMeshRenderer.material.DOColor(currentColor, 0.05f);
@@ -502,7 +504,7 @@ public class ObstacleType : MonoBehaviour
         float speed = carRotateSpeed;
         Sequence flip = DOTween.Sequence();
         flip.Append(transform.DOLocalRotate(new Vector3(0f, 0f, transform.localEulerAngles.z + 70 * coefficient), 1f * speed).SetEase(Ease.Linear));
-        flip.Append(transform.DOLocalRotate(new Vector3(0f, 0f, transform.localEulerAngles.z - 20 * coefficient), 1f * speed).SetEase(Ease.OutQuad));
+        flip.Append(transform.DOLocalRotate(new Vector3(0f, 0f, transform.localEulerAngles.z + 50 * coefficient), 1f * speed).SetEase(Ease.OutQuad));
         flip.Insert(0.4f * speed, transform.DOMoveX(0.5f * coefficient, 0.6f * speed));
         flip.Insert(1f * speed, transform.DOMoveX(0f, 0.8f * speed));
         flip.Insert(0.5f * speed, collider.transform.DOLocalRotate(new Vector3(0f, 0f, collider.transform.localEulerAngles.z + 360 * coefficient), 1f * speed, RotateMode.FastBeyond360).SetEase(Ease.Linear));
@@ -551,14 +553,14 @@ public class ObstacleType : MonoBehaviour
         }
         else if(growable)
         {
-            // The 50% chance is rolled again on every frame until it fails; one failure removes
-            // growable for good.
-            if (LevelManager.instance.currentLevel >= 7 && UnityEngine.Random.Range(0, 2) == 0)
+            float dist = ObstacleGenerator.instance.staticGrowableObsGrowDistanceFromPlayer * LevelManager.instance.currentDriveSpeed / LevelManager.instance.levels[0].startSpeed;
+            if (Mathf.Abs(transform.position.z - PlayerController.instance.transform.position.z) <= dist)
             {
-                float dist = ObstacleGenerator.instance.staticGrowableObsGrowDistanceFromPlayer * LevelManager.instance.currentDriveSpeed / LevelManager.instance.levels[0].startSpeed;
-                if (Mathf.Abs(transform.position.z - PlayerController.instance.transform.position.z) <= dist)
+                // The 50% chance is rolled once, when the wall comes within reach; either way
+                // growable is cleared for good.
+                growable = false;
+                if (LevelManager.instance.currentLevel >= 7 && UnityEngine.Random.Range(0, 2) == 0)
                 {
-                    growable = false;
                     // The wall sinks and is hidden, gets a new random angle while out of sight,
                     // and then rises again. The near-zero durations act as immediate steps inside
                     // the callback chain.
@@ -579,10 +581,6 @@ public class ObstacleType : MonoBehaviour
                         });
                     });
                 }
-            }
-            else
-            {
-                growable = false;
             }
         }
     }

@@ -192,11 +192,14 @@ public class OfflineMoneyEarning : MonoBehaviour
             earnedMoneyText.transform.DOScale(1, 0.1f);
         });
 
-        // Counts the displayed value up to triple over 0.5 s. Hiding x3Button first keeps it from
-        // being tripled twice, and claiming pays whatever currentEarnedMoney holds at that moment.
-        DOTween.To(() => currentEarnedMoney, x => currentEarnedMoney = x, currentEarnedMoney * 3, 0.5f).OnUpdate(() =>
+        // Counts the displayed value up to triple over 0.5 s, while currentEarnedMoney holds the
+        // triple at once, so a claim during the count pays it in full. Hiding x3Button first keeps
+        // it from being tripled twice.
+        int shownMoney = currentEarnedMoney;
+        currentEarnedMoney *= 3;
+        DOTween.To(() => shownMoney, x => shownMoney = x, currentEarnedMoney, 0.5f).OnUpdate(() =>
         {
-            earnedMoneyText.text = currentEarnedMoney.ToString();
+            earnedMoneyText.text = shownMoney.ToString();
         });
     }
 }

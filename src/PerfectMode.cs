@@ -123,6 +123,7 @@ public class PerfectMode : MonoBehaviour
             perfect = false;
             PlayerController.instance.ChangeBulletPrefab(PlayerPrefs.GetInt("bulletID"));
             PowerManager.instance.currentShotIntens = shotIntens;
+            shotIntens = 0;
             Camera.main.DOFieldOfView(35f, perfectAuraSpeed).OnComplete(delegate
             {
                 // The camera position is reset after the shake, whose end point may not be exactly
@@ -141,8 +142,8 @@ public class PerfectMode : MonoBehaviour
     private void EndPerfect()
     {
         perfect = false;
-        // A shotIntens of zero means StartPerfect never saved a value, so the current interval is
-        // kept.
+        // A shotIntens of zero means no boost is running, so the current interval and drive speed
+        // are kept.
         if (shotIntens != 0) PowerManager.instance.currentShotIntens = shotIntens;
         PlayerController.instance.ChangeBulletPrefab(PlayerPrefs.GetInt("bulletID"));
         perfectAura.transform.DOScale(0f, (3f - perfectAuraSpeed) / 10f);
@@ -152,8 +153,8 @@ public class PerfectMode : MonoBehaviour
             Camera.main.transform.position = Vector3.zero;
         });
         ColorController.instance.SetPerfectColors();
-        // Divides the drive speed even when no boost was running.
-        LevelManager.instance.currentDriveSpeed = LevelManager.instance.currentDriveSpeed / 3;
+        if (shotIntens != 0) LevelManager.instance.currentDriveSpeed = LevelManager.instance.currentDriveSpeed / 3;
+        shotIntens = 0;
     }
 
     public void OnGameOver()

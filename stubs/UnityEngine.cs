@@ -578,7 +578,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: Start for new scripts, trigger contacts, Update, coroutines, then what was
-        /// destroyed goes.
+        /// destroyed goes, with OnDestroy to its scripts.
         /// </summary>
         public static void Frame()
         {
@@ -619,9 +619,13 @@ namespace UnityEngine
             {
                 foreach (Transform child in g.transform.children.ToList())
                     Remove(child.gameObject);
+                foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
+                    Remove(b);
                 g.transform.parent?.children.Remove(g.transform);
                 objects.Remove(g);
             }
+            else if (obj is MonoBehaviour b && b.awoken && !b.destroyed)
+                Send(b, "OnDestroy");
             obj.destroyed = true;
         }
 

@@ -74,8 +74,10 @@ public class JobTests : GameTest
         Run("tap PlayGame");
 
         WaitUntil(() => LevelManager.instance.onLevelComplete, 60);
+        float speed = LevelManager.instance.currentDriveSpeed;
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Finish(Clone)" && t.parent == RoadController.instance.lastRoad.transform);
         WaitUntil(() => Shown("LevelComplete"), 20);
+        Assert.Equal(speed, LevelManager.instance.currentDriveSpeed);
         Assert.Contains("progress 100%", Run("wait 0.1"));
 
         Run("tap PlayNextLevel", "wait 1");
@@ -135,6 +137,12 @@ public class JobTests : GameTest
         Assert.Equal(interval, PowerManager.instance.currentShotIntens);
         Assert.Equal(speed, LevelManager.instance.currentDriveSpeed, 0.5f);
         Assert.Equal(Scheme(0).buildingsColor, buildings.color);
+
+        Crash();
+        Run("wait 1.1", "tap StopSecondChance", "wait 1.5", "tap OnSpeedButton", "tap PlayGame");
+        interval = PowerManager.instance.currentShotIntens;
+        Crash();
+        Assert.Equal(interval, PowerManager.instance.currentShotIntens);
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
@@ -58,6 +59,47 @@ public class RuleTests : GameTest
         Assert.InRange(cars.Count(c => c.lives >= 20 && c.lives < 30), 35, 85);
         Assert.InRange(cars.Count(c => c.lives >= 30), 35, 85);
         Assert.All(Enumerable.Range(0, pattern.transform.childCount), i => Assert.InRange(pattern.transform.GetChild(i).GetComponent<ObstacleType>().lives, 2, 4));
+    }
+
+    [Fact]
+    public void AFlippingCarSettlesFiftyDegreesOut()
+    {
+        Start(1, "currentLevel=4");
+        ObstacleType car = Object.Instantiate(Prefab("obstacleCarPrefabs")).GetComponent<ObstacleType>();
+        Engine.Frame();
+        car.rotateObj.Kill();
+        car.transform.DOKill();
+        car.carRotateSpeed = 0.5f;
+        float start = car.transform.localEulerAngles.z;
+
+        car.Flip(-1, 0);
+        Run("wait 1.5");
+        Assert.Equal(0, Mathf.DeltaAngle(start - 50, car.transform.localEulerAngles.z), 0.5f);
+    }
+
+    [Fact]
+    public void AGrowableWallRollsOnceAsItNearsToRegrowAtANewAngle()
+    {
+        Start(1, "currentLevel=7");
+        LevelManager.instance.currentDriveSpeed = LevelManager.instance.levels[0].startSpeed;
+        List<ObstacleType> walls = Enumerable.Range(0, 60).Select(_ => Object.Instantiate(Prefab("obstaclePrefabs")).GetComponent<ObstacleType>()).ToList();
+        walls.ForEach(w => w.transform.position = new Vector3(0, 0, 40));
+        Run("wait 0.1");
+        walls = walls.Where(w => Field<bool>(w, "growable")).ToList();
+        Dictionary<ObstacleType, float> angles = walls.ToDictionary(w => w, w => w.transform.eulerAngles.z);
+
+        Run("wait 2.8");
+        Assert.All(walls, w => Assert.InRange(w.transform.position.z, 0, 15));
+        Assert.InRange(walls.Count(w => w.transform.eulerAngles.z != angles[w]), walls.Count / 4, walls.Count * 3 / 4);
+    }
+
+    [Fact]
+    public void ADestroyedGeneratorLetsGoOfTheEvents()
+    {
+        Start();
+        Object.Destroy(ObstacleGenerator.instance);
+        Run("wait 0.1", "tap PlayGame", "wait 3");
+        Assert.Empty(Object.FindObjectsOfType<ObstacleType>());
     }
 
     [Fact]
