@@ -101,7 +101,6 @@ public class UnityAds : MonoBehaviour{
     /// </summary>
     IEnumerator WaitForAd()
     {
-        float currentTimeScale = Time.timeScale;
         Time.timeScale = 0f;
         yield return null;
  
