@@ -234,7 +234,7 @@ public class ObstacleType : MonoBehaviour
         {
             if (car)
             {
-                GameObject perfectIcon = Instantiate(PerfectMode.instance.perfectIconPrefab) as GameObject;
+                GameObject perfectIcon = Instantiate(PerfectMode.instance.perfectIconPrefab);
                 RectTransform perfectIconRect = perfectIcon.GetComponent<RectTransform>();
 
                 perfectIconRect.anchoredPosition = Camera.main.WorldToScreenPoint(transform.position);
@@ -478,8 +478,7 @@ public class ObstacleType : MonoBehaviour
         {
             patternMoveing = true;
 
-            int repeat = patternCarRotateRepeatCount;
-            CarObstacleRotate(repeat);
+            CarObstacleRotate(patternCarRotateRepeatCount);
         }
     }
 
@@ -600,7 +599,7 @@ public class ObstacleType : MonoBehaviour
         if (Mathf.Abs(transform.position.z - PlayerController.instance.transform.position.z) <= minDist)
         {
             droidShot = true;
-            Transform droidBullet = transform.GetChild(0).transform;
+            Transform droidBullet = transform.GetChild(0);
 
             droidBullet.DOScale(2, 0.01f);
             StartCoroutine("DroidShooting", droidBullet);
