@@ -192,7 +192,7 @@ public class SkinManager : MonoBehaviour
 	{
 		// Progress is counter over target: 3 games against a value of 10 gives 0.3 and the text
 		// "3/10".
-		float barFill =  (float)playedGamesCount / (float)skin.value;
+		float barFill =  (float)playedGamesCount / skin.value;
 		challengeValue.text = playedGamesCount + "/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
@@ -201,7 +201,7 @@ public class SkinManager : MonoBehaviour
 	
 	private void Challenge3(SkinID skin)
 	{
-		float barFill = (float)LevelManager.instance.currentLevel / (float)skin.value;
+		float barFill = (float)LevelManager.instance.currentLevel / skin.value;
 		challengeValue.text = LevelManager.instance.currentLevel + "/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
@@ -210,7 +210,7 @@ public class SkinManager : MonoBehaviour
 
 	private void Challenge4(SkinID skin)
 	{
-		float barFill = (float)hitsCount / (float)skin.value;
+		float barFill = (float)hitsCount / skin.value;
 		challengeValue.text =  hitsCount + "/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
@@ -219,7 +219,7 @@ public class SkinManager : MonoBehaviour
 	
 	private void Challenge5(SkinID skin)
 	{
-		float barFill = (float)playedDaysCount / (float)skin.value;
+		float barFill = (float)playedDaysCount / skin.value;
 		challengeValue.text = playedDaysCount + "/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
@@ -229,7 +229,7 @@ public class SkinManager : MonoBehaviour
 	
 	private void Challenge6(SkinID skin)
 	{
-		float barFill = (float)flipCount / (float)skin.value;
+		float barFill = (float)flipCount / skin.value;
 		challengeValue.text =  flipCount + "/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
@@ -238,7 +238,7 @@ public class SkinManager : MonoBehaviour
 	
 	private void Challenge7(SkinID skin)
 	{
-		float barFill =  (float)weaponsCount / (float)skin.value;
+		float barFill =  (float)weaponsCount / skin.value;
 		challengeValue.text = weaponsCount + "/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
@@ -247,7 +247,7 @@ public class SkinManager : MonoBehaviour
 	
 	private void Challenge8(SkinID skin)
 	{
-		float barFill =  (float)GameManager.instance.coins / (float)skin.value;
+		float barFill =  (float)GameManager.instance.coins / skin.value;
 		challengeValue.text = GameManager.instance.coins+"/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
@@ -258,7 +258,7 @@ public class SkinManager : MonoBehaviour
 	private void Challenge9(SkinID skin)
 	{
 		// Uses the same played-days counter as Challenge5, checked against this skin's own target.
-		float barFill =  (float)playedDaysCount / (float)skin.value;
+		float barFill =  (float)playedDaysCount / skin.value;
 		challengeValue.text = playedDaysCount + "/" + skin.value;
 		skinPopupIcon.sprite = skin.icon;
 		rewardVideoCount.text =skin.rewardVideoCount.ToString();
