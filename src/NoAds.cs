@@ -68,7 +68,7 @@ public class NoAds : MonoBehaviour {
 
         noAdsButton.SetActive(false);
         noAdsPopup.SetActive(false);
-        // Moves the level bar to a y of -20, presumably into the space the banner occupied.
+        // Moves the level bar to a y of -20, into the space the banner took at the top.
         levelBar.anchoredPosition = new Vector2(levelBar.anchoredPosition.x, -20);
         HideBanner();
     }

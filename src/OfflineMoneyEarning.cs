@@ -178,7 +178,8 @@ public class OfflineMoneyEarning : MonoBehaviour
 
         if (Advertisement.IsReady("rewardedVideo"))
         {
-            // Passes -1 to ShowAd; what it does with that value is decided in UnityAds.
+            // No skin is rewarded, so the skin ID is -1; the ad callback triples the earnings while
+            // this popup is open.
             StartCoroutine(UnityAds.instance.ShowAd("rewardedVideo", -1));
         }
     }

@@ -2,16 +2,14 @@ using UnityEngine;
 
 namespace FantomLib {
     /// <summary>
-    /// Static easier access to default android colors
+    /// Static easier access to default android colors.
+    /// Each value is packed as 0xAARRGGBB. unchecked lets values with alpha FF become negative
+    /// ints; for example, WHITE is -1 and TRANSPARENT is 0.
     /// </summary>
     public static class AndroidColor {
         // Values from http://developer.android.com/reference/android/graphics/Color.html#constants
 
         public const int BLACK = unchecked((int)0xFF000000);
-        /// <summary>
-        /// Each value is packed as 0xAARRGGBB. unchecked lets values with alpha FF become negative
-        /// ints; for example, WHITE is -1 and TRANSPARENT is 0.
-        /// </summary>
         public const int BLUE = unchecked((int)0xFF0000FF);
         public const int CYAN = unchecked((int)0xFF00FFFF);
         public const int DKGRAY = unchecked((int)0xFF444444);

@@ -3,13 +3,11 @@ using System;
 
 namespace FantomLib {
 	/// <summary>
-	/// Element type for pop-ups
+	/// Element type for pop-ups.
+	/// Unity serializes these as ints, so changing a number changes the saved item type.
 	/// </summary>
 	[System.Serializable]
 	public enum DialogItemType {
-		/// <summary>
-		/// Unity serializes these as ints, so changing a number changes the saved item type.
-		/// </summary>
 		Divisor = 0,
 		Text = 1,
 		Switch = 2,

@@ -2,13 +2,12 @@ using UnityEngine;
 
 namespace FantomLib
 {
-
+    /// <summary>
+    /// The values run from fastest (0) to slowest (3) sensor update rate.
+    /// </summary>
     [System.Serializable]
     public enum SensorDelay
     {
-        /// <summary>
-        /// The values run from fastest (0) to slowest (3) sensor update rate.
-        /// </summary>
         Fastest = 0,
         Game = 1,
         UI = 2,
